@@ -197,8 +197,7 @@ namespace CSharpDemo
                 MyGlobal.iOptions = Int32.Parse(caWords[1]);
 
                 MyGlobal.siTimes = caWords[2];
-                // Parsed as Int16, so amounts beyond 32767 throw even though iTimes is Int32.
-                MyGlobal.iTimes = Int16.Parse(caWords[2]);
+                MyGlobal.iTimes = Int32.Parse(caWords[2]);
 
                 MyGlobal.siFlags = caWords[3];
                 MyGlobal.iFlags = Int16.Parse(caWords[3]);
