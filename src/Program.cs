@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
+using System.Text;
 
 namespace CSharpDemo
 {
@@ -169,6 +170,18 @@ namespace CSharpDemo
 
         private static void TestMiLock()
         {
+            StringBuilder sbCardSnr = new StringBuilder(64), sbRoom_no = new StringBuilder(64), sbSDateTime = new StringBuilder(64), sbEDateTime = new StringBuilder(64);
+            Int32 nStatus;
+
+            nStatus = IDD102.TP_ReadGuestCard(sbCardSnr, sbRoom_no, sbSDateTime, sbEDateTime);
+            if (nStatus == 1)
+            {
+                Pok_Mess("หมายเลขบัตร " + sbCardSnr + Environment.NewLine + "ห้อง " + sbRoom_no + Environment.NewLine + "วันเข้า " + sbSDateTime + Environment.NewLine + "วันออก " + sbEDateTime);
+            }
+            else
+            {
+                Pok_Mess("อ่านบัตร ไม่สำเร็จ รหัส " + nStatus);
+            };
         }
 
         /// <summary>

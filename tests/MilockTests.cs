@@ -110,6 +110,17 @@ public class MilockTests
         Assert.False(btnWrite.Enabled);
     }
 
+    [Theory]
+    [InlineData(Written, "หมายเลขบัตร 0A1B2C3D\nห้อง 1.1.101\nวันเข้า 2026-12-15 14:00:00\nวันออก 2026-12-16 12:00:00")]
+    [InlineData("0A1B2C3D\n", "อ่านบัตร ไม่สำเร็จ รหัส -2")]
+    public void CommandTReadsTheCardIntoAMessage(string cCard, string cMessage)
+    {
+        File.WriteAllText("LockSDK.card", cCard);
+        Milock("t");
+        Assert.StartsWith(cMessage, messages.Single());
+        Assert.Null(window);
+    }
+
     [Fact]
     public void NoCardOnTheEncoderShowsTheCodeAndWritesNothing()
     {
