@@ -1,7 +1,8 @@
 /* Stand-in for the encoder vendor's LockSDK.dll and its card encoder, a device this machine lacks.
    The card on the encoder is the file LockSDK.card in the working folder: no file, no card. Its first
    line is the card's serial; the lines after it are room, check-in, check-out and flags of the last
-   guest card write. Each call returns 1 when done, -1 with no card on the encoder, -2 for a blank card. */
+   guest card write. Each call returns 1 when done, -1 with no card on the encoder, -2 for a blank card,
+   -3 when LockSDK.ini cannot be written. */
 #include <stdio.h>
 #include <string.h>
 
