@@ -79,9 +79,15 @@ namespace CSharpDemo
                 var coutDate = caWords[2];
                 MyGlobal.siFlags = caWords[3];
 
-                // Int16.Parse throws on a non-numeric or out-of-range flag rather than returning
-                // 0.
-                MyGlobal.iFlags = Int16.Parse(caWords[3]);
+                // A non-numeric or out-of-range flag becomes -1, so the switch below shows the flag
+                // message.
+                if (!Int16.TryParse(caWords[3], out MyGlobal.iFlags)) { MyGlobal.iFlags = -1; };
+                // Each date needs dd/mm/yyyy+hh:mm, 16 characters.
+                if ((cinDate.Length < 16) || (coutDate.Length < 16))
+                {
+                    Pok_Mess("ระบุ คำให้ครบถ้วน");
+                    return 0;
+                };
                 //started
                 MyGlobal.SDateTime = cinDate.Substring(6, 4) + "-" + cinDate.Substring(3, 2) + "-" + cinDate.Substring(0, 2);
                 MyGlobal.SDateTime = MyGlobal.SDateTime + " " + cinDate.Substring(11, 5) + ":00";
@@ -162,8 +168,8 @@ namespace CSharpDemo
 
             caDigit = "0123456789";
             // This is a substring test, so any run of consecutive digits passes: "1", "89" and
-            // "345" are true, "13" and "A" are false. Main parses cpFlag only when this is true.
-            bStatus = caDigit.Contains(MyGlobal.cpFlag); 
+            // "345" are true, "13", "A" and "" are false. Main parses cpFlag only when this is true.
+            bStatus = (MyGlobal.cpFlag != "") && caDigit.Contains(MyGlobal.cpFlag); 
 
             return bStatus;
         }
@@ -207,13 +213,19 @@ namespace CSharpDemo
                 
 
                 MyGlobal.siOptions = caWords[1];
-                MyGlobal.iOptions = Int32.Parse(caWords[1]);
+                if (!Int32.TryParse(caWords[1], out MyGlobal.iOptions)) { nStatus = 0; };
 
                 MyGlobal.siTimes = caWords[2];
-                MyGlobal.iTimes = Int32.Parse(caWords[2]);
+                if (!Int32.TryParse(caWords[2], out MyGlobal.iTimes)) { nStatus = 0; };
 
                 MyGlobal.siFlags = caWords[3];
-                MyGlobal.iFlags = Int16.Parse(caWords[3]);
+                if (!Int16.TryParse(caWords[3], out MyGlobal.iFlags)) { MyGlobal.iFlags = -1; };
+
+                if (nStatus == 0)
+                {
+                    Pok_Mess("ระบุ [1,2],Time เป็นตัวเลข");
+                    return nStatus;
+                };
 
                 dt = DateTime.Now;
                 MyGlobal.SDateTime = dt.ToString("yyyy-MM-dd HH:mm:ss");

@@ -156,12 +156,23 @@ public class MilockTests
     [InlineData("1", "1.1.101,15/12/2026+14:00,16/12/2026+12:00,2", "ระบุ Flag=0,1,8,128 เท่านั้น")]
     [InlineData("8", "1.1.101,3,5", "ระบุ คำให้ครบถ้วน")]
     [InlineData("9", "1.1.101,3,5,129", "ระบุ Flag=0,1,8,128 เท่านั้น")]
+    [InlineData("1", "1.1.101,15/12/2026,16/12/2026+12:00,0", "ระบุ คำให้ครบถ้วน")]
+    [InlineData("2", "1.1.101,15/12/2026+14:00,16/12/2026+12:00,A", "ระบุ Flag=0,1,8,128 เท่านั้น")]
+    [InlineData("9", "1.1.101,3,five,0", "ระบุ [1,2],Time เป็นตัวเลข")]
+    [InlineData("8", "1.1.101,3,5,A", "ระบุ Flag=0,1,8,128 เท่านั้น")]
     public void BadFieldsShowAMessageAndOpenNoWindow(string cCommand, string cFields, string cMessage)
     {
         Milock(cCommand, cFields);
         Assert.StartsWith(cMessage, messages.Single());
         Assert.Null(window);
         Assert.Equal(new[] { "0A1B2C3D" }, Card());
+    }
+
+    [Fact]
+    public void AnEmptyCommandOpensTheWindow()
+    {
+        Milock(" ");
+        Assert.NotNull(window);
     }
 
     [Fact]
