@@ -60,8 +60,7 @@ namespace CSharpDemo
         {
             // Needs exactly four comma-separated fields; any other count shows a message and
             // returns 0.
-            var csYourString = MyGlobal.cpText;
-            var caWords = csYourString.Split(',');
+            var caWords = MyGlobal.cpText.Split(',');
             Int32 i;
             Int32 nStatus;
 
@@ -196,8 +195,7 @@ namespace CSharpDemo
         /// </summary>
         private static int nCheckWord9()
         {
-            var csYourString = MyGlobal.cpText;
-            var caWords = csYourString.Split(',');
+            var caWords = MyGlobal.cpText.Split(',');
             Int32 i, nStatus;
             DateTime dt;
 
